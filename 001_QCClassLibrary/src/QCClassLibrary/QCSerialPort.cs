@@ -96,9 +96,9 @@ namespace QCClassLibrary
                     if (delimiter == NONE_16)
                     {
                         // 16バイト揃うまで読まない（DR-200miniの短い応答はポートに残します）
-                        if (BytesToRead >= FRAME_16)
+                        if (BytesToRead >= FRAME_16 - rcvLen)
                         {
-                            rcvLen = Read(rcvBuff, 0, FRAME_16);
+                            rcvLen += Read(rcvBuff, rcvLen, FRAME_16 - rcvLen);
                             if (rcvLen == FRAME_16)
                             {
                                 OnFrame(Encoding.ASCII.GetString(rcvBuff, 0, FRAME_16), "");
