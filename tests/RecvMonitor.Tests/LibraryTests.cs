@@ -34,7 +34,7 @@ namespace RecvMonitor.Tests
             Assert.Equal(0, ConvLibrary.QCToInt32("x"));
             Assert.Equal(0, ConvLibrary.QCToInt32(""));
             Assert.Equal(1234, ConvLibrary.QCStrToInt("1,234"));
-            Assert.Equal(0, ConvLibrary.QCStrToInt("-5"));
+            Assert.Equal(-5, ConvLibrary.QCStrToInt(" -5 "));
             Assert.Equal(0, ConvLibrary.QCToDouble(null));
             Assert.Equal(0, ConvLibrary.QCToDouble("abc"));
         }
@@ -58,6 +58,7 @@ namespace RecvMonitor.Tests
         {
             string file = Path.Combine(Path.GetFullPath(dir).ToUpper(), "a.txt");
             Assert.Equal("a.txt", ConvLibrary.QCGetFileName(file, dir));
+            Assert.Equal("a.txt", ConvLibrary.QCGetFileName(file, dir + Path.DirectorySeparatorChar));
             Assert.Equal("/other/a.txt", ConvLibrary.QCGetFileName("/other/a.txt", dir));
             Assert.Equal("", ConvLibrary.QCGetFileName("", dir));
         }

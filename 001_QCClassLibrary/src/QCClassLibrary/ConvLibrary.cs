@@ -92,7 +92,7 @@ namespace QCClassLibrary
                 }
                 else
                 {
-                    return int.Parse(strData, System.Globalization.NumberStyles.AllowThousands);
+                    return int.Parse(strData, System.Globalization.NumberStyles.Integer | System.Globalization.NumberStyles.AllowThousands);
                 }
             }
             catch (Exception)
@@ -240,7 +240,7 @@ namespace QCClassLibrary
                 // 파일명에 경로가 있다면 자른다.
                 if (filename.ToUpper().StartsWith(fullpath))
                 {
-                    filename = filename.Remove(0, fullpath.Length + 1);
+                    filename = filename.Remove(0, fullpath.TrimEnd('\\', '/').Length + 1);
                 }
             }
             return filename;

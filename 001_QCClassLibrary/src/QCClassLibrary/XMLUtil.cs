@@ -244,9 +244,9 @@ namespace QCClassLibrary
             try
             {
                 sr = new StreamReader(_filename);
-                // The DataSet is cleared before reading, so rows from an earlier load do not mix
-                // with the file contents.
-                ds.Clear();
+                // The DataSet is reset before reading, so rows and tables from an earlier load or
+                // from Create do not mix with the file contents.
+                ds.Reset();
                 ds.ReadXml(sr, XmlReadMode.ReadSchema);
                 dt = ds.Tables[TABLE_NAME];
                 // The primary key is set again after every read, because the table is rebuilt from
