@@ -489,7 +489,11 @@ namespace RecvMonitor {
 
               // 言語切り替え
               ChangeLanguage(this, null, System.Threading.Thread.CurrentThread.CurrentUICulture);
+              if (qcMeasCom.IsOpen) {
+                btnExec.Text = stArrayData2[dataClass.LangMode];
+              }
             }
+            langsetForm.Dispose();
           }
         }
       } catch (Exception ex) {
@@ -661,7 +665,9 @@ namespace RecvMonitor {
         putInitData();
 
         // COM＆換算器情報取得
-        GetComEquipInfo();
+        if (!GetComEquipInfo()) {
+          return false;
+        }
 
         bool flag = true;
         qcMeasCom.rcvLen = 0;
@@ -744,6 +750,7 @@ namespace RecvMonitor {
         return true;
       } catch (Exception ex) {
         System.Console.WriteLine(ex.ToString());
+        MeasComClose();
         MessageBox.Show(dataClass.getMsgCont(39) + "\n\n" + ex.Message, dataClass.getItemCont(10), MessageBoxButtons.OK, MessageBoxIcon.Error);
         return false;
       }

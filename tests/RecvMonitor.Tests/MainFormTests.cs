@@ -144,12 +144,10 @@ namespace RecvMonitor.Tests
                 Assert.Single(dialogs.Shown);
                 Assert.StartsWith("Error: The serial port could not be opened.", dialogs.Shown[0]);
 
-                // No port selected: the settings fail first (79), then the opening (39).
+                // No port selected: the settings fail (79), and no port is opened.
                 dialogs.Shown.Clear();
                 Assert.Equal("Start", PressStart(form, "", "DR Series"));
-                Assert.Equal(2, dialogs.Shown.Count);
-                Assert.StartsWith("Error: The COM port or receiver settings could not be applied.", dialogs.Shown[0]);
-                Assert.StartsWith("Error: The serial port could not be opened.", dialogs.Shown[1]);
+                Assert.StartsWith("Error: The COM port or receiver settings could not be applied.", dialogs.Shown.Single());
             }
         }
 
