@@ -6,8 +6,8 @@ set -eu
 cd "$(dirname "$0")/.."
 stubs=$PWD/stubs
 bash stubs/build.sh
-[ -f 002_RecvMonitor/src/bin/Debug/net48/RecvMonitor.exe ] || dotnet build 002_RecvMonitor/src/RecvMonitor.csproj
-cd 002_RecvMonitor/src/bin/Debug/net48
+[ -f RecvMonitor/bin/Debug/net48/RecvMonitor.exe ] || dotnet build RecvMonitor/RecvMonitor.csproj
+cd RecvMonitor/bin/Debug/net48
 setsid bash "$stubs/receiver.sh" COM3 "${1:-dr}" "$stubs/frames.txt" &
 receiver=$!
 trap 'kill -TERM -- -$receiver; rm -f COM3' EXIT
