@@ -36,8 +36,8 @@ namespace RecvMonitor {
     /// Indexed by dataClass.LangMode in the order Japanese, English, Chinese, Korean. This is the
     /// same order as the LangMode values set in the constructor and in MainForm_KeyDown.
     /// </summary>
-    private String[] stArrayData1 = { "開始", "Start", "开始", "시작" };
-    private String[] stArrayData2 = { "停止", "Stop", "停止", "정지" };
+    private String[] stArrayStart = { "開始", "Start", "开始", "시작" };
+    private String[] stArrayStop = { "停止", "Stop", "停止", "정지" };
     #endregion
 
     #region コントロールの宣言
@@ -396,9 +396,9 @@ namespace RecvMonitor {
 
       // 画面の枠が外れないようにプライマリ画面解像度から幅、高さを引いた位置までとする
       int dspxval = Screen.PrimaryScreen.Bounds.Width - dspw;
+      int dspyval = Screen.PrimaryScreen.Bounds.Height - dsph;
       // Example: screen width 1920 and saved width 800 give a limit of 1120. A saved X of 1500, or
       // of 0, fails the check, so X is recentred to 560.
-      int dspyval = Screen.PrimaryScreen.Bounds.Height - dsph;
 
       // 画面の枠が見える位置にない場合、画面を中央に表示させる
       if ((dspx < 1 || dspxval < dspx) ||
@@ -425,9 +425,9 @@ namespace RecvMonitor {
       putInitData();
 
       // フォーム位置をXMLファイルに保存する
-      dataClass.SetSystemDataInt("DSP_X", this.DesktopBounds.X);
       // Runs after the port is closed and the combo selections are copied into dataClass, so the
       // next start restores both.
+      dataClass.SetSystemDataInt("DSP_X", this.DesktopBounds.X);
       dataClass.SetSystemDataInt("DSP_Y", this.DesktopBounds.Y);
       dataClass.SetSystemDataInt("DSP_W", this.DesktopBounds.Width);
       dataClass.SetSystemDataInt("DSP_H", this.DesktopBounds.Height);
@@ -462,7 +462,7 @@ namespace RecvMonitor {
             // 言語切り替えフォームでＯＫを押されたら
             DialogResult res = langsetForm.ShowDialog();
             if (res == System.Windows.Forms.DialogResult.OK) {
-              // The chosen value also indexes stArrayData1/2, so it has to stay within 0 to 3.
+              // The chosen value also indexes stArrayStart/Stop, so it has to stay within 0 to 3.
               dataClass.LangMode = langsetForm.LangMode;
 
               // 言語切り替え処理
@@ -490,7 +490,7 @@ namespace RecvMonitor {
               // 言語切り替え
               ChangeLanguage(this, null, System.Threading.Thread.CurrentThread.CurrentUICulture);
               if (qcMeasCom.IsOpen) {
-                btnExec.Text = stArrayData2[dataClass.LangMode];
+                btnExec.Text = stArrayStop[dataClass.LangMode];
               }
             }
             langsetForm.Dispose();
@@ -556,11 +556,11 @@ namespace RecvMonitor {
       // The button label switches to Stop only when opening succeeded.
       if (qcMeasCom.IsOpen == false) {
         if (MeasComOpen()) {
-          btnExec.Text = stArrayData2[dataClass.LangMode];
+          btnExec.Text = stArrayStop[dataClass.LangMode];
         }
       } else {
         MeasComClose();
-        btnExec.Text = stArrayData1[dataClass.LangMode];
+        btnExec.Text = stArrayStart[dataClass.LangMode];
       }
     }
 
@@ -588,11 +588,7 @@ namespace RecvMonitor {
       if (string.IsNullOrEmpty(copyText)) {
         return;
       }
-      if (tabControlMonitor.SelectedIndex == 0) {
-        Clipboard.SetText(rtbxMessage.Text);
-      } else {
-        Clipboard.SetText(rtbxMessage2.Text);
-      }
+      Clipboard.SetText(copyText);
     }
 
     /// <summary>
@@ -669,7 +665,7 @@ namespace RecvMonitor {
           return false;
         }
 
-        bool flag = true;
+        bool idReplied = true;
         qcMeasCom.rcvLen = 0;
         qcMeasCom.Open();
 
@@ -678,9 +674,9 @@ namespace RecvMonitor {
         }
 
         // 換算器を取得
-        QCComFormat.MCType tMT = qcMeasCom.ComFormat.GetTypeID();
+        QCComFormat.MCType mcType = qcMeasCom.ComFormat.GetTypeID();
 
-        if (tMT == QCComFormat.MCType.DR200mini) {
+        if (mcType == QCComFormat.MCType.DR200mini) {
           // DR200(mini)のとき
 
           // DR200miniでは、送受信フォーマット変更(初期状態はV-Format)
@@ -693,7 +689,7 @@ namespace RecvMonitor {
           byte[] Q_Line = { 35, 63, 73, 73 };		// Line?
 
           // 初期アドレス
-          Byte barLNo = (byte)qcMeasCom.ComFormat.IDRange.RecvNo;
+          Byte recvNo = (byte)qcMeasCom.ComFormat.IDRange.RecvNo;
 
           // データフォーマットを調べる
           qcMeasCom.Write(Q_Line, 0, 4);
@@ -719,17 +715,17 @@ namespace RecvMonitor {
             while (qcMeasCom.BytesToRead > 0) qcMeasCom.Read(buff, 0, 8);
           } else {
             // No reply to the ID query makes the format commands below be sent.
-            flag = false;
+            idReplied = false;
           }
 
           // アドレスの変更
-          if (barLNo > 1) {
-            PM[3] = (byte)(barLNo % 7);
-            ID[3] = (byte)(barLNo | 0x80);
+          if (recvNo > 1) {
+            PM[3] = (byte)(recvNo % 7);
+            ID[3] = (byte)(recvNo | 0x80);
           }
 
           // 調べるが、調べない
-          if (tMT == QCComFormat.MCType.DR200mini && !flag) {
+          if (mcType == QCComFormat.MCType.DR200mini && !idReplied) {
             // 相対(V-Format)
             qcMeasCom.Write(Rel, 0, 4);
             // 10 ms is left between the two commands.
@@ -776,7 +772,7 @@ namespace RecvMonitor {
     /// <returns></returns>
     public bool GetComEquipInfo() {
       try {
-        qcMeasCom.Index = (int)0;
+        qcMeasCom.Index = 0;
 
         // ComPort_NAME,ComPort_EQUNAMEより入力機器IFパラメータを取得する。
         qcMeasCom.PortName = dataClass.ComPort_NAME;
@@ -920,11 +916,9 @@ namespace RecvMonitor {
               "         " +
               qcMeasCom.ComFormat.Data[i].Cancel.ToString().PadRight(5) +
               "         " +
-              qcMeasCom.ComFormat.Data[i].Battery.ToString().PadRight(5).PadRight(5);
+              qcMeasCom.ComFormat.Data[i].Battery.ToString().PadRight(5);
             // Boolean.ToString gives "True" or "False", and these are shown as ON and OFF.
             tStr = tStr.Replace("True", "ON");
-            tStr = tStr.Replace("True", "ON");
-            tStr = tStr.Replace("False", "OFF");
             tStr = tStr.Replace("False", "OFF");
             AddMonitor(tStr, mesData);
 
