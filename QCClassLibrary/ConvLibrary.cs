@@ -86,7 +86,7 @@ namespace QCClassLibrary
         {
             try
             {
-                if (strData == null || strData.ToString().Length == 0)
+                if (strData == null || strData.Length == 0)
                 {
                     return 0;
                 }
@@ -137,7 +137,7 @@ namespace QCClassLibrary
         {
             try
             {
-                System.DateTime DateTimeTest = DateTime.Parse(strData);
+                DateTime.Parse(strData);
                 return true;
             }
             catch (Exception)

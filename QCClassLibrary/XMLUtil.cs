@@ -155,9 +155,7 @@ namespace QCClassLibrary
             bool fl = false;
             try
             {
-                string stV;
-                stV = Convert.ToString(Value);
-                fl = XmlStrWrite(NodeName, TagName, stV);
+                fl = XmlStrWrite(NodeName, TagName, Convert.ToString(Value));
             }
             catch
             {   //エラー処理
@@ -196,7 +194,7 @@ namespace QCClassLibrary
             dataClass = _dataClass;
             // The list file always sits in the folder given by ComSetFolder. Changing FileName
             // afterwards redirects Create and Reread.
-            fileName = dataClass.ComSetFolder + "\\T2_RSTranSet.xml";
+            fileName = dataClass.ComSetFolder + "\\" + LIST_FILENAME + ".xml";
             ds = new DataSet("QCPRORSTranSet");
         }
 
@@ -220,7 +218,7 @@ namespace QCClassLibrary
                 dt.Columns.Add("TYPENAME", System.Type.GetType("System.String"));
                 dt.Columns.Add("DATA", System.Type.GetType("System.String"));
                 // Create writes to the fixed path in fileName. Write writes to the caller's path
-                // and only appends when _kind is true.
+                // and only appends when _append is true.
                 sw = new StreamWriter(fileName, false);
                 ds.WriteXml(sw, XmlWriteMode.WriteSchema);
                 sw.Close();
@@ -274,11 +272,11 @@ namespace QCClassLibrary
             Write(_filename, false);
         }
 
-        public void Write(string _filename, bool _kind)
+        public void Write(string _filename, bool _append)
         {
             try
             {
-                sw = new StreamWriter(_filename, _kind);
+                sw = new StreamWriter(_filename, _append);
                 ds.WriteXml(sw, XmlWriteMode.WriteSchema);
                 // The edit flags are cleared only after WriteXml returns. If the write fails, they
                 // still show unsaved changes.
@@ -341,12 +339,11 @@ namespace QCClassLibrary
 
         public bool PutData(string _typeName, string _data)
         {
-            bool cont;
-            cont = false;
+            bool isNewRow = false;
             curRow = FindRow(_typeName);
             if (curRow == null)
             {
-                cont = true;
+                isNewRow = true;
                 // A new row only joins the table after its TypeName and Data are set. The setters
                 // compare against the detached row's current values, which works because NewRow
                 // leaves them DBNull, and ToString then gives "".
@@ -356,7 +353,7 @@ namespace QCClassLibrary
                 TypeName = _typeName;
             }
             Data = _data;
-            if (cont)
+            if (isNewRow)
             {
                 dt.Rows.Add(curRow);
             }
@@ -392,8 +389,7 @@ namespace QCClassLibrary
 
             // Worked example: in "#CBPS#1#CLEN#8", the command "#CBPS#" starts at 0. The value
             // starts at 6 and runs to the '#' at 7, giving "1".
-            string value = data.Substring(p0, p1 - p0);
-            return value;
+            return data.Substring(p0, p1 - p0);
         }
 
 
@@ -500,9 +496,7 @@ namespace QCClassLibrary
 
         public string ValueToString(string data)
         {
-            int val;
-            val = ConvLibrary.QCToInt32(data);
-            return val.ToString();
+            return ConvLibrary.QCToInt32(data).ToString();
         }
 
         public string BaudRateToString(string data)
